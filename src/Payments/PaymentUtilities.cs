@@ -15,8 +15,8 @@ namespace SELDAZO.EpiserverCyberSourceConnector.Core.Payments
     {
         private static Injected<IOrderRepository> _orderRepository;
 
-        public static PaymentProcessingResult ProcessResult(IBaseCyberSourcePayment payment, BaseResponse response,
-            IOrderGroup orderGroup, string returnUrl = null)
+        public static PaymentProcessingResult ProcessResult<TResponse>(IBaseCyberSourcePayment payment, TResponse response,
+            IOrderGroup orderGroup, string returnUrl = null) where TResponse : BaseResponse
         {
             var message = JsonConvert.SerializeObject(response);
 

@@ -59,6 +59,7 @@ namespace SELDAZO.EpiserverCyberSourceConnector.Core.Services
             var checkStatusResponse = CheckStatus(orderGroup, payment);
             if (checkStatusResponse.IsSuccess)
             {
+                payment.CyberSourcePayPalPayerId = checkStatusResponse.PayerId;
                 var orderServiceResponse = OrderService(orderGroup, payment);
 
                 // On success, the order-service RequestId is stored under the CyberSourceRequestId
@@ -94,6 +95,7 @@ namespace SELDAZO.EpiserverCyberSourceConnector.Core.Services
             var checkStatusResponse = CheckStatus(orderGroup, payment);
             if (checkStatusResponse.IsSuccess)
             {
+                payment.CyberSourcePayPalPayerId = checkStatusResponse.PayerId;
                 var orderServiceResponse = OrderService(orderGroup, payment);
 
                 if (orderServiceResponse.IsSuccess)

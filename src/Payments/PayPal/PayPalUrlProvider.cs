@@ -49,7 +49,8 @@ namespace SELDAZO.EpiserverCyberSourceConnector.Core.Payments.PayPal
             if (addLanguageSegment)
                 return _primaryUrl + _currentLanguage + relativeUrl;
 
-            return _primaryUrl + relativeUrl;
+            // The base URL ends in "/", so the relative URL's leading slash is dropped here.
+            return _primaryUrl + relativeUrl.TrimStart('/');
         }
     }
 }
