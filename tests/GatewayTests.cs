@@ -104,14 +104,12 @@ namespace ConnectorTests
             var gateway = new CyberSourceCreditCardGateway();
             var cart = Platform.Fill(new Cart());
             var captured = Card(cart);
-            var credited = Card(cart);
             AssertAccepted(gateway.ProcessPayment(cart, captured));
-            AssertAccepted(gateway.ProcessPayment(cart, credited));
 
             AssertAccepted(Step(gateway, cart, captured, "Capture"));
-            var credit = Step(gateway, cart, credited, "Credit");
+            var credit = Step(gateway, cart, captured, "Credit");
             AssertAccepted(credit);
-            Assert.NotNull(JsonConvert.DeserializeObject<AuthorizationReversalResponse>(credit.Message).AuthorizationReversalReply);
+            Assert.NotNull(JsonConvert.DeserializeObject<CreditResponse>(credit.Message).CreditReply);
         });
 
         [Fact]

@@ -82,6 +82,15 @@ namespace SELDAZO.EpiserverCyberSourceConnector.Core.Mappers
             return response;
         }
 
+        public static CreditResponse BuildCreditResponse(ReplyMessage replyMessage)
+        {
+            // Adds the ccCreditReply section to the shared fields.
+            var response = BuildBaseResponse<CreditResponse>(replyMessage);
+            response.CreditReply = replyMessage.ccCreditReply;
+
+            return response;
+        }
+
         public static VoidResponse BuildVoidResponse(ReplyMessage replyMessage)
         {
             // Adds voidReply to the shared fields; the void reply has no card-specific section.

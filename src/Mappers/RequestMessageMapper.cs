@@ -252,6 +252,25 @@ namespace SELDAZO.EpiserverCyberSourceConnector.Core.Mappers
         }
 
         /// <summary>
+        /// The credit message refunds the payment's amount against the ID of the earlier capture or
+        /// sale.
+        /// </summary>
+        public static RequestMessage BuildCreditRequestMessage(IOrderGroup orderGroup, IPayment payment)
+        {
+            var requestMessage = GetInstance();
+
+            requestMessage.purchaseTotals = SetPurchaseTotals(orderGroup, payment.Amount);
+
+            requestMessage.ccCreditService = new CCCreditService
+            {
+                run = "true",
+                captureRequestID = payment.Properties["CyberSourceRequestId"] as string
+            };
+
+            return requestMessage;
+        }
+
+        /// <summary>
         /// The void message carries only the merchant fields and the ID of the request to void,
         /// with no totals.
         /// </summary>

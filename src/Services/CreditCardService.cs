@@ -2,7 +2,7 @@
  * Runs credit card transactions against CyberSource. Each method builds a SOAP request with
  * RequestMessageMapper, sends it synchronously through the static SoapClient.RunTransaction, and
  * converts the reply with ReplyMessageMapper. The injected credit card configuration reaches only
- * the authorization and sale request builders. Capture, reversal and void accept any IPayment and
+ * the authorization and sale request builders. Capture, reversal, credit and void accept any IPayment and
  * use no configuration. The class is registered with Episerver's service locator as
  * ICreditCardService, and its virtual methods let a subclass change one transaction without
  * touching the rest.
@@ -79,6 +79,14 @@ namespace SELDAZO.EpiserverCyberSourceConnector.Core.Services
             // The reversal request is built without the configuration, the same as capture.
             var replyMessage = SoapClient.RunTransaction(RequestMessageMapper.BuildAuthorizationReversalRequestMessage(orderGroup, payment));
             return ReplyMessageMapper.BuildAuthorizationReversalResponse(replyMessage);
+        }
+
+        public virtual CreditResponse Credit(IOrderGroup orderGroup, IPayment payment)
+        {
+            // The credit request refunds against the stored capture or sale ID, without the
+            // configuration.
+            var replyMessage = SoapClient.RunTransaction(RequestMessageMapper.BuildCreditRequestMessage(orderGroup, payment));
+            return ReplyMessageMapper.BuildCreditResponse(replyMessage);
         }
 
         public virtual VoidResponse Void(IOrderGroup orderGroup, IPayment payment)

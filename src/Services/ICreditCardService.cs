@@ -1,7 +1,7 @@
 /*
  * Card operations against the processor. Each takes the order group and a payment and returns a
  * typed response. Authorization and sale need the card payment type for its token; capture,
- * reversal and void accept any IPayment.
+ * reversal, credit and void accept any IPayment.
  */
 using EPiServer.Commerce.Order;
 using SELDAZO.EpiserverCyberSourceConnector.Core.Models;
@@ -15,6 +15,7 @@ namespace SELDAZO.EpiserverCyberSourceConnector.Core.Services
         SaleResponse Sale(IOrderGroup orderGroup, ICyberSourceCreditCardPayment payment);
         CaptureResponse Capture(IOrderGroup orderGroup, IPayment payment);
         AuthorizationReversalResponse AuthorizationReversal(IOrderGroup orderGroup, IPayment payment);
+        CreditResponse Credit(IOrderGroup orderGroup, IPayment payment);
         VoidResponse Void(IOrderGroup orderGroup, IPayment payment);
     }
 }

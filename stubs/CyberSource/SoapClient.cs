@@ -25,6 +25,7 @@ namespace CyberSource.Clients
             Sale,
             Capture,
             Reversal,
+            Credit,
             Void,
             Session,
             CheckStatus,
@@ -60,6 +61,7 @@ namespace CyberSource.Clients
             var movesMoney = Runs(request.ccAuthService, request.ccAuthService?.run)
                 || Runs(request.ccCaptureService, request.ccCaptureService?.run)
                 || Runs(request.ccAuthReversalService, request.ccAuthReversalService?.run)
+                || Runs(request.ccCreditService, request.ccCreditService?.run)
                 || Runs(request.apSessionsService, request.apSessionsService?.run)
                 || Runs(request.apOrderService, request.apOrderService?.run)
                 || Runs(request.apAuthService, request.apAuthService?.run)
@@ -107,6 +109,13 @@ namespace CyberSource.Clients
                 check.Earlier(request.ccAuthReversalService.authRequestID, "ccAuthReversalService_authRequestID", Kind.Authorization);
                 record.Kind = Kind.Reversal;
                 reply.ccAuthReversalReply = new CCAuthReversalReply();
+            }
+
+            if (Runs(request.ccCreditService, request.ccCreditService?.run))
+            {
+                check.Earlier(request.ccCreditService.captureRequestID, "ccCreditService_captureRequestID", Kind.Capture, Kind.Sale);
+                record.Kind = Kind.Credit;
+                reply.ccCreditReply = new CCCreditReply();
             }
 
             if (Runs(request.voidService, request.voidService?.run))
@@ -200,7 +209,7 @@ namespace CyberSource.Clients
 
             reply.decision = "ACCEPT";
             reply.reasonCode = "100";
-            foreach (var section in new ServiceReply[] { reply.ccAuthReply, reply.ccCaptureReply, reply.ccAuthReversalReply, reply.voidReply,
+            foreach (var section in new ServiceReply[] { reply.ccAuthReply, reply.ccCaptureReply, reply.ccAuthReversalReply, reply.ccCreditReply, reply.voidReply,
                 reply.apSessionsReply, reply.apCheckStatusReply, reply.apOrderReply, reply.apAuthReply, reply.apSaleReply, reply.apCaptureReply, reply.apRefundReply }.Where(s => s != null))
                 section.reasonCode = "100";
             return reply;

@@ -26,6 +26,7 @@ namespace CyberSource.Clients.SoapServiceReference
         public CCAuthService ccAuthService;
         public CCCaptureService ccCaptureService;
         public CCAuthReversalService ccAuthReversalService;
+        public CCCreditService ccCreditService;
         public VoidService voidService;
         public APSessionsService apSessionsService;
         public APCheckStatusService apCheckStatusService;
@@ -139,6 +140,12 @@ namespace CyberSource.Clients.SoapServiceReference
         public string authRequestID;
     }
 
+    public class CCCreditService
+    {
+        public string run;
+        public string captureRequestID;
+    }
+
     public class VoidService
     {
         public string run;
@@ -200,6 +207,7 @@ namespace CyberSource.Clients.SoapServiceReference
         public CCAuthReply ccAuthReply;
         public CCCaptureReply ccCaptureReply;
         public CCAuthReversalReply ccAuthReversalReply;
+        public CCCreditReply ccCreditReply;
         public VoidReply voidReply;
         public AFSReply afsReply;
         public APReply apReply;
@@ -223,6 +231,7 @@ namespace CyberSource.Clients.SoapServiceReference
     public class CCAuthReply : ServiceReply { }
     public class CCCaptureReply : ServiceReply { }
     public class CCAuthReversalReply : ServiceReply { }
+    public class CCCreditReply : ServiceReply { }
     public class VoidReply : ServiceReply { }
     public class AFSReply : ServiceReply { }
     public class APCheckStatusReply : ServiceReply { }

@@ -99,10 +99,10 @@ namespace SELDAZO.EpiserverCyberSourceConnector.Core.Payments.CreditCard
                 return PaymentUtilities.ProcessResult(payment, result, orderGroup);
             }
 
-            // A Credit transaction is sent as a reversal of the authorization.
+            // A Credit transaction refunds the captured amount.
             if (payment.TransactionType == TransactionType.Credit.ToString())
             {
-                var result = _creditCardService.Service.AuthorizationReversal(orderGroup, payment);
+                var result = _creditCardService.Service.Credit(orderGroup, payment);
                 return PaymentUtilities.ProcessResult(payment, result, orderGroup);
             }
 
