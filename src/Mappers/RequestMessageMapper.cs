@@ -718,13 +718,13 @@ namespace SELDAZO.EpiserverCyberSourceConnector.Core.Mappers
             // The division uses the full decimal quantity, while the quantity string below is
             // truncated by the int cast. A zero quantity makes this division throw
             // DivideByZeroException.
-            var rountedUnitPrice = lineItemExtendedPrice.Amount / lineItem.Quantity;
+            var roundedUnitPrice = lineItemExtendedPrice.Amount / lineItem.Quantity;
 
             var item = new Item
             {
                 id = lineItem.LineItemId.ToString(),
                 quantity = ((int)lineItem.Quantity).ToString(CultureInfo.InvariantCulture),
-                unitPrice = rountedUnitPrice.RoundedTruncate(2).ToString("F", CultureInfo.InvariantCulture),
+                unitPrice = roundedUnitPrice.RoundedTruncate(2).ToString("F", CultureInfo.InvariantCulture),
                 productSKU = lineItem.Code,
                 productCode = lineItem.Code,
                 productName = lineItem.DisplayName

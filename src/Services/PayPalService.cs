@@ -70,8 +70,8 @@ namespace SELDAZO.EpiserverCyberSourceConnector.Core.Services
                     ((IExtendedProperties)payment).Properties["CyberSourceRequestId"] = orderServiceResponse.RequestId;
                     // Unlike Authorization, the sale request builder receives no PayPal
                     // configuration.
-                    var paypalAuthorizationRequestMessage = RequestMessageMapper.BuildPayPalSaleRequestMessage(orderGroup, payment);
-                    var replyMessage = SoapClient.RunTransaction(paypalAuthorizationRequestMessage);
+                    var paypalSaleRequestMessage = RequestMessageMapper.BuildPayPalSaleRequestMessage(orderGroup, payment);
+                    var replyMessage = SoapClient.RunTransaction(paypalSaleRequestMessage);
                     // The result combines the sale reply with the two earlier responses, which
                     // supply the status reply, payer id and order id.
                     return ReplyMessageMapper.BuildPayPalSaleResponse(replyMessage,

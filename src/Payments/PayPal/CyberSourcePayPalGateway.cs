@@ -19,7 +19,7 @@ namespace SELDAZO.EpiserverCyberSourceConnector.Core.Payments.PayPal
     {
         private Injected<IPayPalService> _payPalService;
         private Injected<IPayPalConfiguration> _payPalConfiguration;
-        private Injected<IPayPalUrlProvider> _utilities;
+        private Injected<IPayPalUrlProvider> _payPalUrlProvider;
 
         public override bool ProcessPayment(Mediachase.Commerce.Orders.Payment payment, ref string message)
         {
@@ -54,9 +54,9 @@ namespace SELDAZO.EpiserverCyberSourceConnector.Core.Payments.PayPal
                 // Both URLs are set on the payment before Sessions is called; only the cancel URL
                 // gets the language segment.
                 payment.CyberSourcePayPalSuccessUrl =
-                    _utilities.Service.GetAbsoluteUrl(_payPalConfiguration.Service.SuccessUrl, false);
+                    _payPalUrlProvider.Service.GetAbsoluteUrl(_payPalConfiguration.Service.SuccessUrl, false);
                 payment.CyberSourcePayPalCancelUrl =
-                    _utilities.Service.GetAbsoluteUrl(_payPalConfiguration.Service.CancelUrl, true);
+                    _payPalUrlProvider.Service.GetAbsoluteUrl(_payPalConfiguration.Service.CancelUrl, true);
 
                 var response = _payPalService.Service.Sessions(orderGroup, payment);
 
