@@ -9,7 +9,7 @@ namespace SELDAZO.EpiserverCyberSourceConnector.Core.Models
         /// Success rests only on ReasonCode being exactly "100"; Decision is not consulted, and a
         /// null or any other code counts as failure.
         /// </summary>
-        public bool IsSuccess => ReasonCode == "100";
+        public bool IsSuccess => ReasonCode == ReasonCodes.ReasonCodeSuccess;
         public string ReasonCode { get; set; }
         public string Decision { get; set; }
         public string RequestId { get; set; }
