@@ -2,8 +2,8 @@
  * Runs credit card transactions against CyberSource. Each method builds a SOAP request with
  * RequestMessageMapper, sends it synchronously through the static SoapClient.RunTransaction, and
  * converts the reply with ReplyMessageMapper. The injected credit card configuration reaches only
- * the authorization and sale request builders. Capture, reversal, credit and void accept any IPayment and
- * use no configuration. The class is registered with Episerver's service locator as
+ * the authorization and sale request builders. Capture, reversal, credit and void accept any
+ * IPayment and use no configuration. The class is registered with Episerver's service locator as
  * ICreditCardService, and its virtual methods let a subclass change one transaction without
  * touching the rest.
  */
